@@ -69,6 +69,7 @@ public class ClassTypeManager : BaseController
     void Awake()
     {
         classinstance = this;
+        ExpiredUtils.InitData();
         // Passing true includes inactive buttons, so buttons in hidden panels are wired too.
         // Clicks are dispatched by GameObject name.
         Button[] allBtns = transform.GetComponentsInChildren<Button>(true);

@@ -25,3 +25,13 @@ public class LXEntity
     public List<ConfigEntity> _configs;
 
 }
+
+/// <summary>
+/// 练习的音符：出现时间、对应的琴键与状态
+/// </summary>
+public class ConfigEntity
+{
+    public float _time;
+    public int _key;
+    public int _state;
+}

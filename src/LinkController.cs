@@ -1,4 +1,3 @@
-using Assets.Script.Entity;
 using Assets.Script.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -7,7 +7,7 @@ using UnityEngine;
 public class PublicEntity
 {
     #region 资源更新下载配置信息
-    public static String HTTP_SERVICE_URL = "http://service.example/";
+    public static String HTTP_SERVICE_URL = Environment.GetEnvironmentVariable("HTTP_SERVICE_URL") ?? "http://service.example/";
     public static String HTTP_SERVICE_VERSION = HTTP_SERVICE_URL + "uploadFiles/res/version/android/version.txt";
     public static String HTTP_SERVICE_VERSION_URL = HTTP_SERVICE_URL + "uploadFiles/res/version/android/LittleBell.apk";
     public static String HTTP_SERVICE_RES_URL = HTTP_SERVICE_URL + "uploadFiles/res/android/";
