@@ -36,11 +36,12 @@ public static class Program
 
         Stopwatch clock = Stopwatch.StartNew();
         double last = 0, waitUntil = 0;
-        while (!Application.quitting)
+        while (true)
         {
             double now = clock.Elapsed.TotalSeconds;
             Runtime.Frame((float)(now - last));
             last = now;
+            if (Application.quitting) break;
             if (now >= waitUntil)
             {
                 string line = null;
