@@ -4,8 +4,6 @@ using UnityEngine;
 /// <summary>The main scene reached as a new user reaches it: a fresh phone account registered through the server.</summary>
 public static class MainHelper
 {
-    static readonly System.Random random = new System.Random();
-
     /// <summary>Registers a fresh number from the Login scene and waits for Main; returns the number.</summary>
     public static string Register()
     {
@@ -13,19 +11,8 @@ public static class MainHelper
         BaseController.clickTypeIndex = "A";
         BaseController.clickClassIndex = "0";
         BaseController.clickHjIndex = "0";
-        LoginController.rememberCode = "";
-        string number = "139" + random.Next(10000000, 99999999);
-
-        World.Start("Login");
-        World.Click("Btn_ty");
-        World.Click("BtnPhoneLogin");
-        World.Click("BtnSelectReg");
-        World.Type("inputRegAccount", number);
-        World.Until(() => World.Active("BtnGetCode"), "the code button");
-        World.Click("BtnGetCode");
-        World.Until(() => LoginController.rememberCode != "", "the SMS code");
-        World.Type("inputCode", LoginController.rememberCode);
-        World.Click("BtnReg");
+        string number = Steps.FreshNumber();
+        Steps.Register(number);
         World.Until(() => Runtime.SceneName == "Main", "the main scene");
         World.Frame();
         return number;

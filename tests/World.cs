@@ -21,11 +21,7 @@ public static class World
 
     static World()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        Url = "http://127.0.0.1:" + port + "/";
+        Url = "http://127.0.0.1:" + FreePort() + "/";
         Environment.SetEnvironmentVariable("HTTP_SERVICE_URL", Url);
         ServicePointManager.Expect100Continue = false;
         ServicePointManager.UseNagleAlgorithm = false;
@@ -34,6 +30,15 @@ public static class World
         Application.persistentDataPath = Save;
         Debug.Output = TextWriter.Null;
         Scenes.Register();
+    }
+
+    public static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
     }
 
     static string FindRepo()
