@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public delegate void AndroidJavaRunnable();
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string className;
         string toastText;
@@ -62,8 +62,6 @@ namespace UnityEngine
             if (methodName == "makeText") result.toastText = "" + args[1];
             return result as T;
         }
-
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

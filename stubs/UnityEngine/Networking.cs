@@ -31,7 +31,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         readonly string url, method;
         readonly byte[] body;
@@ -41,7 +41,6 @@ namespace UnityEngine.Networking
         public bool isHttpError { get; private set; }
         public bool isNetworkError { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
 
         UnityWebRequest(string url, string method, byte[] body)
         {
@@ -111,12 +110,9 @@ namespace UnityEngine.Networking
 
         void Read(HttpWebResponse res)
         {
-            responseCode = (long)res.StatusCode;
             using (StreamReader reader = new StreamReader(res.GetResponseStream(), Encoding.UTF8))
                 downloadHandler.text = reader.ReadToEnd();
         }
-
-        public void Dispose() { }
     }
 }
 
