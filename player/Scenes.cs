@@ -93,6 +93,17 @@ public static class Scenes
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }
 
+    /// <summary>The user agreement and privacy pages, hidden, each with its close button.</summary>
+    static void Pages(Transform parent, string prefix)
+    {
+        Transform xy = Hidden(Node(prefix + "XyPage", parent)).transform;
+        Txt("XyContent", xy, "用户使用协议");
+        Btn("Btn_XY_Close", xy);
+        Transform zc = Hidden(Node(prefix + "ZcPage", parent)).transform;
+        Txt("ZcContent", zc, "隐私政策");
+        Btn("Btn_ZC_Close", zc);
+    }
+
     static GameObject Canvas()
     {
         return Node("Canvas", null, typeof(Canvas));
@@ -155,12 +166,7 @@ public static class Scenes
         Btn("UserXy", policy);
         Btn("UserZc", policy);
 
-        Transform xy = Hidden(Node("UserXyPage", bg)).transform;
-        Txt("XyContent", xy, "用户使用协议");
-        Btn("Btn_XY_Close", xy);
-        Transform zc = Hidden(Node("UserZcPage", bg)).transform;
-        Txt("ZcContent", zc, "隐私政策");
-        Btn("Btn_ZC_Close", zc);
+        Pages(bg, "User");
 
         GameObject cloud = At(Img("Cloud", canvas).gameObject, -600, 400);
         cloud.AddComponent<MovingCloud>().MovePosition = At(Node("CloudEnd", canvas), 600, 400).transform;
@@ -250,12 +256,7 @@ public static class Scenes
         Txt("TipsLink", bg);
         Btn("Btn_xy", bg);
         Btn("Btn_zc", bg);
-        Transform xy = Hidden(Node("XyPage", person)).transform;
-        Txt("XyContent", xy, "用户使用协议");
-        Btn("Btn_XY_Close", xy);
-        Transform zc = Hidden(Node("ZcPage", person)).transform;
-        Txt("ZcContent", zc, "隐私政策");
-        Btn("Btn_ZC_Close", zc);
+        Pages(person, "");
     }
 
     /// <summary>Child 3 of the main panel: the download panel, one slot a book.</summary>
