@@ -15,7 +15,6 @@ public class AssetDataManager : IDisposable
     #region 字段
     public bool isDone { get; private set; }
 
-    float progress;
     bool isStop;
 
     #region 引用
@@ -54,7 +53,7 @@ public class AssetDataManager : IDisposable
         Thread loopThread = null;//创建线程类对象
         // The entry is set to 0.01 before the thread starts, so readers find the key as soon as
         // this method returns.
-        progress = 0.01f;
+        float progress = 0.01f;
         ResUpdateManager.Instance.allprogress[fileName] = progress;
 
         //开启线程
@@ -73,52 +72,64 @@ public class AssetDataManager : IDisposable
                 File.Delete(saveName);
             }
             FileStream fs = new FileStream(saveName, FileMode.OpenOrCreate, FileAccess.Write);
-
-            //文件已下载的位置
-            long position = fs.Length;
-            // If totalLength is 0 or less (GetLength returns 0 on failure), nothing is requested
-            // and progress is reported as 1.
-            if (position < totalLength)
+            try
             {
-                fs.Seek(position, SeekOrigin.Begin);
-
-                //文件续传的核心部分，HttpWebRequest
-                HttpWebRequest req = WebRequest.Create(serverFilePath) as HttpWebRequest;
-                req.AddRange((int)position);
-                Stream stream = req.GetResponse().GetResponseStream();
-                // The file is read in 1 KB chunks. Read returns 0 at end of stream, which ends the
-                // loop.
-                byte[] buffer = new byte[1024];
-                int length = stream.Read(buffer, 0, buffer.Length);
-                while (length > 0)
+                //文件已下载的位置
+                long position = fs.Length;
+                // If totalLength is 0 or less (GetLength returns 0 on failure), nothing is requested
+                // and progress is reported as 1.
+                if (position < totalLength)
                 {
-                    // isStop is checked between chunks. Nothing here clears it, so after Dispose
-                    // every later download stops before writing its first chunk.
-                    if (isStop)
+                    fs.Seek(position, SeekOrigin.Begin);
+
+                    //文件续传的核心部分，HttpWebRequest
+                    HttpWebRequest req = WebRequest.Create(serverFilePath) as HttpWebRequest;
+                    req.AddRange((int)position);
+                    Stream stream = req.GetResponse().GetResponseStream();
+                    // The file is read in 1 KB chunks. Read returns 0 at end of stream, which ends the
+                    // loop.
+                    byte[] buffer = new byte[1024];
+                    int length = stream.Read(buffer, 0, buffer.Length);
+                    while (length > 0)
                     {
-                        //主动关闭线程
-                        break;
+                        // isStop is checked between chunks. Nothing here clears it, so after Dispose
+                        // every later download stops before writing its first chunk.
+                        if (isStop)
+                        {
+                            //主动关闭线程
+                            break;
+                        }
+                        fs.Write(buffer, 0, length);
+                        position += length;
+
+                        // Written from the worker thread. For example, 512000 of 1024000 bytes gives
+                        // 0.5.
+                        progress = (float)position / (float)totalLength;
+                        ResUpdateManager.Instance.allprogress[fileName] = progress;
+
+                        length = stream.Read(buffer, 0, buffer.Length);
                     }
-                    fs.Write(buffer, 0, length);
-                    position += length;
-
-                    // Written from the worker thread. For example, 512000 of 1024000 bytes gives
-                    // 0.5.
-                    progress = (float)position / (float)totalLength;
-                    ResUpdateManager.Instance.allprogress[fileName] = progress;
-
-                    length = stream.Read(buffer, 0, buffer.Length);
+                    stream.Close();
+                    stream.Dispose();
                 }
-                stream.Close();
-                stream.Dispose();
+                else
+                {
+                    progress = 1;
+                    ResUpdateManager.Instance.allprogress[fileName] = progress;
+                }
             }
-            else
+            catch (Exception e)
             {
-                progress = 1;
+                // A failed request or write ends the caller's wait with 0, as for a file not fetched.
+                Debug.Log("下载失败:" + fileName + ";" + e.Message);
+                progress = 0;
                 ResUpdateManager.Instance.allprogress[fileName] = progress;
             }
-            fs.Close();
-            fs.Dispose();
+            finally
+            {
+                fs.Close();
+                fs.Dispose();
+            }
             // isDone is set only when progress reached 1. A stopped download, or a server sending
             // fewer bytes than totalLength, leaves it false.
             if (progress >= 1)
@@ -150,7 +161,7 @@ public class AssetDataManager : IDisposable
         // DownController.Instance.allprogress.
         isDone = false;
         Thread loopThread = null;//创建线程类对象
-        progress = 0.01f;
+        float progress = 0.01f;
         DownController.Instance.allprogress[fileName] = progress;
 
         //开启线程
@@ -167,44 +178,56 @@ public class AssetDataManager : IDisposable
                 File.Delete(saveName);
             }
             FileStream fs = new FileStream(saveName, FileMode.OpenOrCreate, FileAccess.Write);
-
-            //文件已下载的位置
-            long position = fs.Length;
-            if (position < totalLength)
+            try
             {
-                fs.Seek(position, SeekOrigin.Begin);
-
-                //文件续传的核心部分，HttpWebRequest
-                HttpWebRequest req = WebRequest.Create(serverFilePath) as HttpWebRequest;
-                req.AddRange((int)position);
-                Stream stream = req.GetResponse().GetResponseStream();
-                byte[] buffer = new byte[1024];
-                int length = stream.Read(buffer, 0, buffer.Length);
-                while (length > 0)
+                //文件已下载的位置
+                long position = fs.Length;
+                if (position < totalLength)
                 {
-                    if (isStop)
+                    fs.Seek(position, SeekOrigin.Begin);
+
+                    //文件续传的核心部分，HttpWebRequest
+                    HttpWebRequest req = WebRequest.Create(serverFilePath) as HttpWebRequest;
+                    req.AddRange((int)position);
+                    Stream stream = req.GetResponse().GetResponseStream();
+                    byte[] buffer = new byte[1024];
+                    int length = stream.Read(buffer, 0, buffer.Length);
+                    while (length > 0)
                     {
-                        //主动关闭线程
-                        break;
+                        if (isStop)
+                        {
+                            //主动关闭线程
+                            break;
+                        }
+                        fs.Write(buffer, 0, length);
+                        position += length;
+
+                        progress = (float)position / (float)totalLength;
+                        DownController.Instance.allprogress[fileName] = progress;
+
+                        length = stream.Read(buffer, 0, buffer.Length);
                     }
-                    fs.Write(buffer, 0, length);
-                    position += length;
-
-                    progress = (float)position / (float)totalLength;
-                    DownController.Instance.allprogress[fileName] = progress;
-
-                    length = stream.Read(buffer, 0, buffer.Length);
+                    stream.Close();
+                    stream.Dispose();
                 }
-                stream.Close();
-                stream.Dispose();
+                else
+                {
+                    progress = 1;
+                    DownController.Instance.allprogress[fileName] = progress;
+                }
             }
-            else
+            catch (Exception e)
             {
-                progress = 1;
+                // A failed request or write ends the caller's wait with 0, as for a file not fetched.
+                Debug.Log("下载失败:" + fileName + ";" + e.Message);
+                progress = 0;
                 DownController.Instance.allprogress[fileName] = progress;
             }
-            fs.Close();
-            fs.Dispose();
+            finally
+            {
+                fs.Close();
+                fs.Dispose();
+            }
             if (progress >= 1)
             {
                 isDone = true;
@@ -235,7 +258,7 @@ public class AssetDataManager : IDisposable
         // when bytes actually need fetching.
         isDone = false;
         Thread loopThread = null;//创建线程类对象
-        progress = 0.01f;
+        float progress = 0.01f;
         LoadController.LoadInstance.progress = progress;
 
         //开启线程
@@ -251,48 +274,60 @@ public class AssetDataManager : IDisposable
                 File.Delete(saveName);
             }
             FileStream fs = new FileStream(saveName, FileMode.OpenOrCreate, FileAccess.Write);
-
-            //文件已下载的位置
-            long position = fs.Length;
-            if (position < totalLength)
+            try
             {
-                if (!LoadController.LoadInstance.isResDown)
+                //文件已下载的位置
+                long position = fs.Length;
+                if (position < totalLength)
                 {
-                    LoadController.LoadInstance.isResDown = true;
-                }
-                fs.Seek(position, SeekOrigin.Begin);
-
-                //文件续传的核心部分，HttpWebRequest
-                HttpWebRequest req = WebRequest.Create(serverFilePath) as HttpWebRequest;
-                req.AddRange((int)position);
-                Stream stream = req.GetResponse().GetResponseStream();
-                byte[] buffer = new byte[1024];
-                int length = stream.Read(buffer, 0, buffer.Length);
-                while (length > 0)
-                {
-                    if (isStop)
+                    if (!LoadController.LoadInstance.isResDown)
                     {
-                        //主动关闭线程
-                        break;
+                        LoadController.LoadInstance.isResDown = true;
                     }
-                    fs.Write(buffer, 0, length);
-                    position += length;
+                    fs.Seek(position, SeekOrigin.Begin);
 
-                    progress = (float)position / (float)totalLength;
-                    LoadController.LoadInstance.progress = progress;
+                    //文件续传的核心部分，HttpWebRequest
+                    HttpWebRequest req = WebRequest.Create(serverFilePath) as HttpWebRequest;
+                    req.AddRange((int)position);
+                    Stream stream = req.GetResponse().GetResponseStream();
+                    byte[] buffer = new byte[1024];
+                    int length = stream.Read(buffer, 0, buffer.Length);
+                    while (length > 0)
+                    {
+                        if (isStop)
+                        {
+                            //主动关闭线程
+                            break;
+                        }
+                        fs.Write(buffer, 0, length);
+                        position += length;
 
-                    length = stream.Read(buffer, 0, buffer.Length);
+                        progress = (float)position / (float)totalLength;
+                        LoadController.LoadInstance.progress = progress;
+
+                        length = stream.Read(buffer, 0, buffer.Length);
+                    }
+                    stream.Close();
+                    stream.Dispose();
                 }
-                stream.Close();
-                stream.Dispose();
+                else
+                {
+                    progress = 1;
+                    LoadController.LoadInstance.progress = progress;
+                }
             }
-            else
+            catch (Exception e)
             {
-                progress = 1;
+                // A failed request or write reports 0.
+                Debug.Log("下载失败:" + fileName + ";" + e.Message);
+                progress = 0;
                 LoadController.LoadInstance.progress = progress;
             }
-            fs.Close();
-            fs.Dispose();
+            finally
+            {
+                fs.Close();
+                fs.Dispose();
+            }
             if (progress >= 1)
             {
                 isDone = true;
@@ -319,8 +354,10 @@ public class AssetDataManager : IDisposable
             // HEAD returns headers only. ContentLength is -1 if the server omits it.
             req.Method = "HEAD";
             req.Timeout = 3000;
-            HttpWebResponse res = req.GetResponse() as HttpWebResponse;
-            return res.ContentLength;
+            using (HttpWebResponse res = req.GetResponse() as HttpWebResponse)
+            {
+                return res.ContentLength;
+            }
         }
         catch
         {

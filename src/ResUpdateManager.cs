@@ -113,7 +113,7 @@ public class ResUpdateManager : MonoBehaviour
         {
             foreach (FileEntity fileEntity in resDataList)
             {
-                allprogress.Add(fileEntity.AB_NAME, 0f);
+                allprogress[fileEntity.AB_NAME] = 0f;
                 DownQue.Enqueue(fileEntity);
             }
         }

@@ -50,6 +50,27 @@ public class DownloadTests
     }
 
     [Fact]
+    public void AFailedDownloadEndsItsWaitAndClosesItsFile()
+    {
+        MainHelper.Register();
+        string url = "http://127.0.0.1:" + World.FreePort() + "/qd_1.ab";
+        AssetDataManager.GetInstance.UpdateResVersion2(url, World.Save + "/Res/", "qd_1.ab", 100);
+        World.Until(() => ResUpdateManager.Instance.allprogress["qd_1.ab"] == 0 && Closed(MainHelper.Res("qd_1.ab")), "the download to give up");
+    }
+
+    static bool Closed(string path)
+    {
+        try
+        {
+            using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) return true;
+        }
+        catch (IOException)
+        {
+            return false;
+        }
+    }
+
+    [Fact]
     public void CourseManagerChecksFilesBySize()
     {
         MainHelper.Register();
