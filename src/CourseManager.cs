@@ -44,18 +44,18 @@ public class CourseManager : MonoBehaviour
 		instance = this;
 		try
 		{
-			string configPath = PublicEntity.APP_PATH + "/" + PublicEntity.FILE_CLASS_INFO;    //本地下载课的文件列表路径
-			string content = PublicUtils.ReadFileStr(configPath);
-			if (content != "")
-			{
-				filesList = JsonMapper.ToObject<List<FileEntity>>(content);
-			}
 			SpriteMembers = new Dictionary<string, Sprite>();
 			AudioMembers = new Dictionary<string, AudioClip>();
 			VideoMembers = new Dictionary<string, VideoClip>();
 			TextMembers = new Dictionary<string, TextAsset>();
 			_DownResDataList = new List<FileEntity>();
 			CourseObj = null;
+			string configPath = PublicEntity.APP_PATH + "/" + PublicEntity.FILE_CLASS_INFO;    //本地下载课的文件列表路径
+			string content = PublicUtils.ReadFileStr(configPath);
+			if (content != "")
+			{
+				filesList = JsonMapper.ToObject<List<FileEntity>>(content);
+			}
 		}
 		catch (System.Exception e)
 		{
@@ -156,6 +156,11 @@ public class CourseManager : MonoBehaviour
 		request = AssetBundle.LoadFromFileAsync(filePath);
 		yield return request;
 		assetBundle = request.assetBundle;
+		if (assetBundle == null)
+		{
+			loadProgress.SetActive(false);
+			yield break;
+		}
 		Sprite[] spriteObjs = assetBundle.LoadAllAssets<Sprite>();
 		foreach (Sprite spriteObj in spriteObjs)
 		{

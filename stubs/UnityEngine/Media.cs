@@ -87,22 +87,29 @@ namespace UnityEngine
     {
         readonly List<Object> assets = new List<Object>();
 
-        /// <summary>Reads the bundle at once; a missing file gives a null bundle.</summary>
+        /// <summary>Reads the bundle at once; a missing or unreadable file gives a null bundle.</summary>
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
             AssetBundleCreateRequest request = new AssetBundleCreateRequest();
             if (File.Exists(path))
             {
-                AssetBundle bundle = new AssetBundle { name = Path.GetFileNameWithoutExtension(path) };
-                using (ZipArchive zip = ZipFile.OpenRead(path))
+                try
                 {
-                    foreach (ZipArchiveEntry entry in zip.Entries)
+                    AssetBundle bundle = new AssetBundle { name = Path.GetFileNameWithoutExtension(path) };
+                    using (ZipArchive zip = ZipFile.OpenRead(path))
                     {
-                        Object asset = Read(entry);
-                        if (asset != null) bundle.assets.Add(asset);
+                        foreach (ZipArchiveEntry entry in zip.Entries)
+                        {
+                            Object asset = Read(entry);
+                            if (asset != null) bundle.assets.Add(asset);
+                        }
                     }
+                    request.assetBundle = bundle;
                 }
-                request.assetBundle = bundle;
+                catch (InvalidDataException e)
+                {
+                    Debug.LogError("Failed to read data for the AssetBundle " + path + ": " + e.Message);
+                }
             }
             request.progress = 1f;
             request.isDone = true;
