@@ -69,7 +69,7 @@ public class DragByInterfaceMany : MonoBehaviour, IBeginDragHandler, IDragHandle
         // PzObjList, fistf stays 2000, which fails the check below unless _distance is at least
         // 2000.
         float fistf = 2000f;
-        GameObject fistObj = new GameObject();
+        GameObject fistObj = null;
         foreach (Transform ItemObj in PzObjList)
         {
             float ss = Vector3.Distance(transform.position, ItemObj.position);

@@ -168,7 +168,7 @@ public class DragController : MonoBehaviour
     {
         if (pzObj.activeInHierarchy && pzObj.name.Contains("keng_"))
         {
-            tzObj.transform.position = iniPosition;
+            TzMute(tzObj);
             initPosition(iniPosition2);
         }
         else if (pzObj.name.Contains("keng_"))
@@ -232,7 +232,7 @@ public class DragController : MonoBehaviour
         else
         {
             initPosition(iniPosition2);
-            tzObj.transform.position = iniPosition;
+            TzMute(tzObj);
         }
     }
 

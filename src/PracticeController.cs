@@ -24,6 +24,7 @@ public class PracticeController : MonoBehaviour
     private Transform starObj;
     public List<Sprite> tsList;
     private List<int> zxList;
+    private List<int> trueList;
     public GameObject  mokeyObj;
     int key = 0;
 
@@ -50,6 +51,7 @@ public class PracticeController : MonoBehaviour
         trueCount = 0;
         key = 0;
         zxList = new List<int>();
+        trueList = new List<int>();
     }
 
     private void OnEnable()
@@ -94,6 +96,7 @@ public class PracticeController : MonoBehaviour
         trueCount = 0;
         key = 0;
         zxList.Clear();
+        trueList.Clear();
         foreach (GameObject yf in yfList)
         {
             yf.SetActive(false);
@@ -218,14 +221,19 @@ public class PracticeController : MonoBehaviour
         {
             curIndex = _index;
             yfList[curIndex - 1].SetActive(true);
-            if (configList[curYfIndex]._key == curIndex)
+            // The note before the current one is still in play until its window closes; each note scores once.
+            for (int i = curYfIndex; i >= 0 && i >= curYfIndex - 1; i--)
             {
-                if (configList[curYfIndex]._time - 0.5f <= audioSource.time && audioSource.time <= configList[curYfIndex]._time + 1)
+                if (configList[i]._key == curIndex && !trueList.Contains(i))
                 {
-                    trueCount++;
-                    addMonkey();
+                    if (configList[i]._time - 0.5f <= audioSource.time && audioSource.time <= configList[i]._time + 1)
+                    {
+                        trueList.Add(i);
+                        trueCount++;
+                        addMonkey();
+                        break;
+                    }
                 }
-
             }
             Invoke("ShowCon", 0.1f);
         }

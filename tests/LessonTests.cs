@@ -105,6 +105,21 @@ public class LessonTests
             World.Click("Course_1");
             Assert.False(World.Active("TipsSys"));
             Assert.True(World.Active("LinkMiddle"));
+
+            // A bundle whose size no longer matches the catalogue is offered and fetched again.
+            World.Click("BtnReturn");
+            long size = new FileInfo(MainHelper.Sample("qd_1.ab")).Length;
+            File.WriteAllText(MainHelper.Res("qd_1.ab"), "partial");
+            MainHelper.OpenLesson1();
+            Assert.Equal(size, new FileInfo(MainHelper.Res("qd_1.ab")).Length);
+
+            // One of the right size that can't be read: the loading closes and no lesson opens.
+            World.Click("BtnReturn");
+            File.WriteAllBytes(MainHelper.Res("qd_1.ab"), new byte[size]);
+            World.Click("Course_1");
+            World.Run(0.5f);
+            Assert.False(World.Active("LoadProgress"));
+            Assert.False(World.Active("LinkMiddle"));
         }
         finally
         {
@@ -184,10 +199,13 @@ public class LessonTests
         {
             OpenLesson();
             World.Click("LinkObj_2");
-            // The first note is key 1 at 1.0 s, the last key 1 at 4.6 s: each scores from 0.5 s before to 1 s after.
+            // The first note is key 1 at 1.0 s, the second key 2 at 1.6 s, the last key 1 at 4.6 s: each scores
+            // once, from 0.5 s before to 1 s after, even when the next note is already current.
             Assert.False(Press(1, 0.45f));
             Assert.False(Press(2, 0.6f));
             Assert.True(Press(1, 0.6f));
+            Assert.False(Press(1, 0.7f));
+            Assert.True(Press(2, 2.0f));
             Assert.True(Press(1, 5.5f));
             Assert.False(Press(1, 5.7f));
         }
@@ -281,6 +299,14 @@ public class LessonTests
             DragOnto("jt", keng4.transform.localPosition);
             Assert.False(Muted("jt"));
             DragOnto("jt", animals.Find("Bottom_kuang").localPosition);
+            Assert.Equal(jtHome, Local("jt"));
+            Assert.True(Muted("jt"));
+            Assert.False(keng4.activeSelf);
+
+            // From a pit onto a taken one: home, and muted again.
+            DragOnto("jt", keng4.transform.localPosition);
+            DragOnto("panda", keng1.transform.localPosition);
+            DragOnto("jt", keng1.transform.localPosition);
             Assert.Equal(jtHome, Local("jt"));
             Assert.True(Muted("jt"));
             Assert.False(keng4.activeSelf);
