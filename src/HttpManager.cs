@@ -182,6 +182,7 @@ public class HttpManager : MonoBehaviour
 		}
 		finally
 		{
+			webRequest.Dispose();
 			//销毁等待界面
 			BaseController.DestoryWaiting();
 		}

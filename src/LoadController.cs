@@ -118,7 +118,7 @@ public class LoadController : BaseController
     public void InstallApk()
     {
         string fileStr = saveFilePath;
-        fileStr.Replace(":", "");
+        fileStr = fileStr.Replace(":", "");
         javaClass.Call("installApk", fileStr, fileName);
     }
     public void showMessage(string msg)

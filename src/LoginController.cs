@@ -59,6 +59,7 @@ public class LoginController : BaseController
         try
         {
             OnPlayMusic();
+            inputRegAccount.onEndEdit.AddListener((string str) => { OnEditEnd(); });
             String readPath = PublicEntity.APP_PATH + '/' + PublicEntity.USER_LOGIN_INFO;
             String userNoEenc = PublicUtils.ReadFileStr(readPath);
             if (userNoEenc != "")
@@ -79,8 +80,6 @@ public class LoginController : BaseController
                     LoginEnterSys(tel, 1);
                 }
             }
-
-            inputRegAccount.onEndEdit.AddListener((string str) => { OnEditEnd(); });
         }
         catch (Exception ex)
         {

@@ -557,6 +557,10 @@ public class PublicUtils : MonoBehaviour
         {
             return false;
         }
+        finally
+        {
+            ping.Dispose();
+        }
     }
     /// <summary>
     /// 判断当前网络是否连接可用

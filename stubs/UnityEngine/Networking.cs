@@ -73,6 +73,9 @@ namespace UnityEngine.Networking
             return op;
         }
 
+        /// <summary>Nothing native to free here.</summary>
+        public void Dispose() { }
+
         void Send()
         {
             try
