@@ -105,7 +105,7 @@ public class BaseController : MonoBehaviour {
         // Instantiate or .transform fails.
         GameObject waitObj = Resources.Load<GameObject>("Tips/Waiting");
         GameObject childObj = GameObject.Instantiate(waitObj, GameObject.Find("Canvas").transform);
-        // The tag lets DestoryWaiting find every overlay, so repeated calls stack overlays and one
+        // The tag lets DestroyWaiting find every overlay, so repeated calls stack overlays and one
         // destroy call removes them all.
         childObj.tag = "Waiting";
         childObj.transform.SetAsLastSibling();
@@ -114,7 +114,7 @@ public class BaseController : MonoBehaviour {
     /// <summary>
     /// 销毁弹窗
     /// </summary>
-    public static void DestoryWaiting()
+    public static void DestroyWaiting()
     {
         // This finds only active objects with the tag, so an overlay that is inactive at this
         // moment stays.

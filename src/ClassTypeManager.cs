@@ -445,7 +445,7 @@ public class ClassTypeManager : BaseController
     /// </summary>
     public void ShowLink()
     {
-        ChangeLinkTile();
+        ChangeLinkTitle();
         Left.SetActive(false);
         Right.SetActive(false);
         MenuMiddle.gameObject.SetActive(false);
@@ -454,7 +454,7 @@ public class ClassTypeManager : BaseController
     /// <summary>
     /// 显示课时
     /// </summary>
-    private void ChangeLinkTile()
+    private void ChangeLinkTitle()
     {
         if (clickClassIndex != "")
         {

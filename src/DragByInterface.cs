@@ -65,8 +65,8 @@ public class DragByInterface : MonoBehaviour, IBeginDragHandler, IDragHandler, I
     {
         canvasGroup.blocksRaycasts = true;
         canvasGroup.alpha = 1f;
-        float ss = Vector3.Distance(transform.position, PzObj.position);
-        if (ss <= _distance)
+        float distance = Vector3.Distance(transform.position, PzObj.position);
+        if (distance <= _distance)
         {
             string pzstr = gameObject.name;
         }

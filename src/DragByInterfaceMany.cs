@@ -66,25 +66,25 @@ public class DragByInterfaceMany : MonoBehaviour, IBeginDragHandler, IDragHandle
         canvasGroup.blocksRaycasts = true;
         canvasGroup.alpha = 1f;
         // 2000 is the search cap, so targets farther away are never picked. With an empty
-        // PzObjList, fistf stays 2000, which fails the check below unless _distance is at least
-        // 2000.
-        float fistf = 2000f;
-        GameObject fistObj = null;
+        // PzObjList, nearestDistance stays 2000, which fails the check below unless _distance is
+        // at least 2000.
+        float nearestDistance = 2000f;
+        GameObject nearestObj = null;
         foreach (Transform ItemObj in PzObjList)
         {
-            float ss = Vector3.Distance(transform.position, ItemObj.position);
-            if (fistf > ss)
+            float distance = Vector3.Distance(transform.position, ItemObj.position);
+            if (nearestDistance > distance)
             {
-                fistf = ss;
-                fistObj = ItemObj.gameObject;
+                nearestDistance = distance;
+                nearestObj = ItemObj.gameObject;
             }
         }
         // Only the single nearest target is tested, and a drop exactly at _distance still counts
         // as a match.
-        if (fistf <= _distance)
+        if (nearestDistance <= _distance)
         {
             string pzstr = gameObject.name;
-            DragController.Instance.IsEnterShow(gameObject, fistObj, iniPosition, iniPosition2);
+            DragController.Instance.IsEnterShow(gameObject, nearestObj, iniPosition, iniPosition2);
         }
         else
         {

@@ -184,7 +184,7 @@ public class HttpManager : MonoBehaviour
 		{
 			webRequest.Dispose();
 			//销毁等待界面
-			BaseController.DestoryWaiting();
+			BaseController.DestroyWaiting();
 		}
 	}
 	#endregion

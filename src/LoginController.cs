@@ -67,9 +67,9 @@ public class LoginController : BaseController
                 String result_De = EnDecryption.ConductDecrypt(userNoEenc);
                 string[] usersParam = result_De.Split(',');
                 String tel = usersParam[0];
-                String loginMehod = usersParam[17];
+                String loginMethod = usersParam[17];
                 loginBg.gameObject.SetActive(true);
-                if (loginMehod == "0")
+                if (loginMethod == "0")
                 {
                     LoginEnterSys(tel, 0);
                     inputAccount.text = tel;
@@ -335,13 +335,13 @@ public class LoginController : BaseController
     private void SendCode()
     {
         LoadingWaiting();
-        QuerryCode();
+        QueryCode();
     }
 
     /// <summary>
     /// 获取验证码
     /// </summary>
-    private void QuerryCode()
+    private void QueryCode()
     {
         string _tel = inputRegAccount.text;
         string uri = PublicEntity.HTTP_SERVICE_URL + "mobileUsers/sendCode.do";

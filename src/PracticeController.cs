@@ -122,13 +122,13 @@ public class PracticeController : MonoBehaviour
         starObj.GetChild(0).gameObject.SetActive(false);
         starObj.GetChild(1).gameObject.SetActive(false);
         starObj.GetChild(2).gameObject.SetActive(false);
-        float  ac = ((float)trueCount / (float)Total);
-        if (ac <= 0.3f)
+        float  accuracy = ((float)trueCount / (float)Total);
+        if (accuracy <= 0.3f)
         {
             Tishi.sprite = tsList[0];
             starObj.GetChild(0).gameObject.SetActive(true);
         }
-        else if (ac >= 0.3f && ac <= 0.6f)
+        else if (accuracy >= 0.3f && accuracy <= 0.6f)
         {
             Tishi.sprite = tsList[0];
             starObj.GetChild(0).gameObject.SetActive(true);

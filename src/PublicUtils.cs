@@ -514,15 +514,15 @@ public class PublicUtils : MonoBehaviour
     /// 生成12位随机验证码
     /// </summary>
     /// <returns></returns>
-    public static string ProdunctRandom()
+    public static string ProduceRandom()
     {
         // 62 symbols.
-        string V_str = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
-        string v_Str = "";
+        string symbols = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
+        string code = "";
         using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
         {
             byte[] buffer = new byte[1];
-            while (v_Str.Length < 12)
+            while (code.Length < 12)
             {
                 rng.GetBytes(buffer);
                 // 248 is 4 × 62, so bytes 0–247 hit each symbol exactly four times. Bytes 248–255
@@ -530,11 +530,11 @@ public class PublicUtils : MonoBehaviour
                 // which is '6'.
                 if (buffer[0] < 248)
                 {
-                    v_Str += V_str[buffer[0] % V_str.Length];
+                    code += symbols[buffer[0] % symbols.Length];
                 }
             }
         }
-        return v_Str;
+        return code;
         
     }
 
