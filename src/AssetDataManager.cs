@@ -104,7 +104,7 @@ public class AssetDataManager : IDisposable
 
                         // Written from the worker thread. For example, 512000 of 1024000 bytes gives
                         // 0.5.
-                        progress = (float)position / (float)totalLength;
+                        progress = (float)position / totalLength;
                         ResUpdateManager.Instance.allprogress[fileName] = progress;
 
                         length = stream.Read(buffer, 0, buffer.Length);
@@ -202,7 +202,7 @@ public class AssetDataManager : IDisposable
                         fs.Write(buffer, 0, length);
                         position += length;
 
-                        progress = (float)position / (float)totalLength;
+                        progress = (float)position / totalLength;
                         DownController.Instance.allprogress[fileName] = progress;
 
                         length = stream.Read(buffer, 0, buffer.Length);
@@ -302,7 +302,7 @@ public class AssetDataManager : IDisposable
                         fs.Write(buffer, 0, length);
                         position += length;
 
-                        progress = (float)position / (float)totalLength;
+                        progress = (float)position / totalLength;
                         LoadController.LoadInstance.progress = progress;
 
                         length = stream.Read(buffer, 0, buffer.Length);

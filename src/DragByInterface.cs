@@ -66,11 +66,7 @@ public class DragByInterface : MonoBehaviour, IBeginDragHandler, IDragHandler, I
         canvasGroup.blocksRaycasts = true;
         canvasGroup.alpha = 1f;
         float distance = Vector3.Distance(transform.position, PzObj.position);
-        if (distance <= _distance)
-        {
-            string pzstr = gameObject.name;
-        }
-        else
+        if (distance > _distance)
         {
             transform.position = iniPosition;
         }

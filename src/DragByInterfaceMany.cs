@@ -83,7 +83,6 @@ public class DragByInterfaceMany : MonoBehaviour, IBeginDragHandler, IDragHandle
         // as a match.
         if (nearestDistance <= _distance)
         {
-            string pzstr = gameObject.name;
             DragController.Instance.IsEnterShow(gameObject, nearestObj, iniPosition, iniPosition2);
         }
         else

@@ -240,23 +240,23 @@ public class DragController : MonoBehaviour
     {
         if (iniPosition2 == new Vector3(-305, 210, 0))
         {
-            YfList[0].gameObject.SetActive(false);
+            YfList[0].SetActive(false);
         }
         else if (iniPosition2 == new Vector3(264, 210, 0))
         {
-            YfList[1].gameObject.SetActive(false);
+            YfList[1].SetActive(false);
         }
         else if (iniPosition2 == new Vector3(-593, -82, 0))
         {
-            YfList[2].gameObject.SetActive(false);
+            YfList[2].SetActive(false);
         }
         else if (iniPosition2 == new Vector3(0, -96, 0))
         {
-            YfList[3].gameObject.SetActive(false);
+            YfList[3].SetActive(false);
         }
         else if (iniPosition2 == new Vector3(595, -87, 0))
         {
-            YfList[4].gameObject.SetActive(false);
+            YfList[4].SetActive(false);
         }
     }
 

@@ -177,8 +177,7 @@ public class HttpManager : MonoBehaviour
 		//捕捉抛出的异常
 		catch (System.Exception e)
 		{
-			System.Exception err = e;
-			Debug.Log("请求异常..." + err.Message);
+			Debug.Log("请求异常..." + e.Message);
 		}
 		finally
 		{

@@ -117,8 +117,7 @@ public class LoadController : BaseController
     AndroidJavaObject javaClass;
     public void InstallApk()
     {
-        string fileStr = saveFilePath;
-        fileStr = fileStr.Replace(":", "");
+        string fileStr = saveFilePath.Replace(":", "");
         javaClass.Call("installApk", fileStr, fileName);
     }
     public void showMessage(string msg)

@@ -481,7 +481,6 @@ public class LoginController : BaseController
     {
         LoadingWaiting();
         String uri = PublicEntity.HTTP_SERVICE_URL + "wxpay/isAccessTokenIsInvalid.do";
-        string _flag = PublicEntity.LOGIN_FLAG;
         WWWForm wwwform = new WWWForm();
         wwwform.AddField("openid", openid);
         wwwform.AddField("access_token", access_token);

@@ -43,8 +43,8 @@ public class PracticeController : MonoBehaviour
         isStart = false;
         GoObj = transform.GetChild(0).GetChild(1);
         gameOverObj = transform.GetChild(0).GetChild(2).gameObject;
-        Tishi = transform.GetChild(0).GetChild(2).GetChild(4).transform.GetComponent<Image>();
-        starObj = transform.GetChild(0).GetChild(2).GetChild(3).transform;
+        Tishi = transform.GetChild(0).GetChild(2).GetChild(4).GetComponent<Image>();
+        starObj = transform.GetChild(0).GetChild(2).GetChild(3);
 
         curIndex = -1;
         curYfIndex = 0;
@@ -122,7 +122,7 @@ public class PracticeController : MonoBehaviour
         starObj.GetChild(0).gameObject.SetActive(false);
         starObj.GetChild(1).gameObject.SetActive(false);
         starObj.GetChild(2).gameObject.SetActive(false);
-        float  accuracy = ((float)trueCount / (float)Total);
+        float  accuracy = ((float)trueCount / Total);
         if (accuracy <= 0.3f)
         {
             Tishi.sprite = tsList[0];
@@ -271,7 +271,7 @@ public class PracticeController : MonoBehaviour
             key = configList[curYfIndex]._key;
 
 
-            yfList[key - 1].transform.gameObject.SetActive(true);
+            yfList[key - 1].SetActive(true);
             Invoke("isShowHide", 0.1f);
             Invoke("isAddYF", 0.15f);
         }
@@ -280,7 +280,7 @@ public class PracticeController : MonoBehaviour
     }
     void isShowHide()
     {
-        yfList[key - 1].transform.gameObject.SetActive(false);
+        yfList[key - 1].SetActive(false);
     }
     void isAddYF()
     {

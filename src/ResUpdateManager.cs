@@ -225,8 +225,7 @@ public class ResUpdateManager : MonoBehaviour
         downSlider.value = 0;
 
         downPanel.SetActive(false);
-        string urlOpenLink;
-        urlOpenLink = CourseManager.Instance.filePath;
+        string urlOpenLink = CourseManager.Instance.filePath;
         CourseManager.Instance.loadProgress.SetActive(true);
         StartCoroutine(CourseManager.Instance.LoadClassFileAsync(urlOpenLink));
 
